@@ -98,19 +98,19 @@ namespace VertexColorTest
                 box.NumberVertices);
             foreach (CustomVertex.PositionNormalTextured v in vertUVN)
             {
-                if (v.X < smallest.Y)
-                    smallest.X = v.Position.Y;
+                if (v.X < smallest.X)
+                    smallest.X = v.Position.X;
                 if (v.Y < smallest.Y)
                     smallest.Y = v.Position.Y;
-                if (v.Y < smallest.Y)
-                    smallest.Y = v.Position.Y;
+                if (v.Z < smallest.Z)
+                    smallest.Z = v.Position.Z;
 
-                if (v.X > greatest.Y)
-                    greatest.X = v.Position.Y;
+                if (v.X > greatest.X)
+                    greatest.X = v.Position.X;
                 if (v.Y > greatest.Y)
                     greatest.Y = v.Position.Y;
-                if (v.Y > greatest.Y)
-                    greatest.Y = v.Position.Y;
+                if (v.Z > greatest.Z)
+                    greatest.Z = v.Position.Z;
             }
             box.UnlockVertexBuffer();
             Vector3 size = greatest - smallest;

@@ -60,8 +60,8 @@ namespace VertexColorTest
 
             // Forward motion scales by the unnormalized look vector, so a longer camera[1] moves
             // faster.
-            camera[0] += camera[1] * data.transZ * 0.5f * dt;
-            camera[0] += mRight * data.transX * 8f * dt;
+            camera[0] += camera[1] * data.transZ * 0.5f * dt * speed;
+            camera[0] += mRight * data.transX * 8f * dt * speed;
             Matrix temp;
             // Pitch turns look and up about the right axis; mouse counts are scaled by 0.005
             // radians each.
