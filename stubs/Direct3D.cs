@@ -86,10 +86,17 @@ namespace Microsoft.DirectX.Direct3D
         public void Clear(ClearFlags flags, Color color, float zdepth, int stencil) { }
         public void BeginScene() { }
         public void EndScene() { }
-        public void Present() { }
         public void SetTexture(int stage, Texture texture) { }
         public void SetStreamSource(int streamNumber, VertexBuffer streamData, int offsetInBytes) { }
         public void DrawPrimitives(PrimitiveType primitiveType, int startVertex, int primitiveCount) { }
+
+        /// <summary>
+        /// Waits for the display's next refresh, as PresentInterval.Default does; 60 a second here.
+        /// </summary>
+        public void Present()
+        {
+            System.Threading.Thread.Sleep(1000 / 60);
+        }
     }
 
     public struct Macro { }
