@@ -224,9 +224,9 @@ namespace Microsoft.DirectX.Direct3D
         internal static string resolve(string path)
         {
             path = path.Replace('\\', Path.DirectorySeparatorChar);
-            string folder = Path.GetDirectoryName(path);
-            if (File.Exists(path) || !Directory.Exists(folder == "" ? "." : folder))
+            if (File.Exists(path))
                 return path;
+            string folder = Path.GetDirectoryName(path);
             foreach (string file in Directory.GetFiles(folder == "" ? "." : folder))
             {
                 if (string.Equals(Path.GetFileName(file), Path.GetFileName(path), StringComparison.OrdinalIgnoreCase))
