@@ -58,6 +58,12 @@ namespace VertexColorTest.Tests
                 raise(form, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 120, 100, 0));
                 paint(form);
                 Assert.True(Math.Abs(look(viewport).Z) > 0.05f);
+
+                // Aimed at the origin from behind it, the camera looks along Z with X to its right.
+                viewport.setCamera(new Vector3(0, 0, -20), new Vector3());
+                paint(form);
+                Assert.Equal(1f, look(viewport).Z, 4);
+                Assert.Equal(1f, viewport.getViewMatrix().M11, 4);
             }
         }
 

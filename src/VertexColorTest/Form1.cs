@@ -346,7 +346,7 @@ namespace VertexColorTest
 
         private void updateParticles()
         {
-            for (int i = 0; i < particles.Count; i++)
+            for (int i = particles.Count - 1; i >= 0; i--)
             {
                 // A true result from update() drops the particle.
                 if (particles[i].update())
@@ -354,6 +354,7 @@ namespace VertexColorTest
                     particles.Remove(particles[i]);
                 }
             }
+            probeCollision();
 
             // Discard hands out fresh buffer memory each frame, so writing does not wait for the
             // previous draw. Only the first particles.Count entries are filled.
@@ -364,7 +365,6 @@ namespace VertexColorTest
             }
 
             particleBuffer.Unlock();
-            probeCollision();
         }
 
         /// <summary>
@@ -384,7 +384,7 @@ namespace VertexColorTest
 
         private void probeCollision()
         {
-            for (int i = 0; i < particles.Count; i++)
+            for (int i = particles.Count - 1; i >= 0; i--)
             {
                 Vector3 pos = particles[i].Position;
                 Vector3 dir = particles[i].Velocity;

@@ -112,6 +112,8 @@ namespace VertexColorTest
             cs = mouse.CurrentMouseState;
             byte[] buttonArray;
             buttonArray = cs.GetMouseButtons();
+            input.button1 = (buttonArray[0] & 0x80) != 0;
+            input.button2 = (buttonArray[1] & 0x80) != 0;
 
             input.rotX = cs.X;
             input.rotY = cs.Y;

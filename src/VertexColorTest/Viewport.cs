@@ -106,10 +106,13 @@ namespace VertexColorTest
         public void setCamera(Vector3 pos, Vector3 lookAt)
         {
             camera[0] = pos;
-            camera[1] = lookAt;
+            // update takes camera[1] as a direction and mRight as the axis at right angles to it.
+            camera[1] = Vector3.Normalize(lookAt - pos);
+            mRight = Vector3.Cross(camera[2], camera[1]);
+            mRight.Normalize();
             // Unlike the constructor, the near plane here is 1 and the far plane 2000.
             projectionMatrix = Matrix.PerspectiveFovLH(Geometry.DegreeToRadian(90), 1, 1F, 2000F);
-            viewMatrix = Matrix.LookAtLH(camera[0], camera[1], camera[2]);
+            viewMatrix = Matrix.LookAtLH(camera[0], lookAt, camera[2]);
 
         }
 
