@@ -11,13 +11,6 @@ namespace Microsoft.DirectX.Direct3D
 {
     public struct ExtendedMaterial { }
 
-    public struct BufferDescription { }
-
-    public class IndexBuffer
-    {
-        public BufferDescription Description { get; private set; }
-    }
-
     public struct IntersectInformation
     {
         public int FaceIndex;
@@ -33,12 +26,10 @@ namespace Microsoft.DirectX.Direct3D
         {
             this.vertices = vertices;
             this.indices = indices;
-            IndexBuffer = new IndexBuffer();
         }
 
         public int NumberVertices { get { return vertices.Length; } }
         public int NumberFaces { get { return indices.Length / 3; } }
-        public IndexBuffer IndexBuffer { get; private set; }
 
         /// <summary>
         /// Reads the Mesh block of a text .x file: its vertices and faces (polygons made into

@@ -422,7 +422,6 @@ namespace VertexColorTest
         {
             IntersectInformation inf;
             mesh.Intersect(position, dir, out inf);     
-            BufferDescription bufferDesc = mesh.IndexBuffer.Description;
             // Reading indices as ushort requires the sphere's index buffer to be 16-bit, with
             // three entries per face.
             ushort[] indices = (ushort[])mesh.LockIndexBuffer(typeof(ushort), LockFlags.ReadOnly, mesh.NumberFaces * 3);
@@ -516,7 +515,6 @@ namespace VertexColorTest
                 return;
             }
             this.Text = "Hit";
-            BufferDescription bufferDesc = mesh.IndexBuffer.Description;
             ushort[] indices = (ushort[])mesh.LockIndexBuffer(typeof(ushort), LockFlags.ReadOnly, mesh.NumberFaces * 3);
             CustomVertex.PositionTextured[] vertices = (CustomVertex.PositionTextured[])mesh.LockVertexBuffer(
                 typeof(CustomVertex.PositionTextured),
@@ -604,7 +602,6 @@ namespace VertexColorTest
             Microsoft.DirectX.Vector3 point2 = Microsoft.DirectX.Vector3.Unproject(new Microsoft.DirectX.Vector3(xClickPos, yClickPos, 1f), device.Viewport, viewport.getProjectionMatrix(), viewport.getViewMatrix(), worldMatrix);
             Microsoft.DirectX.Vector3 dir = Microsoft.DirectX.Vector3.Normalize(point2 - point);
 
-            Random rand = new Random();
             Particle p = new Particle(point, dir);
             particles.Add(p);
         }

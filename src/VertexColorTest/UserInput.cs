@@ -108,10 +108,8 @@ namespace VertexColorTest
             // The mouse state is relative, so X, Y and Z give movement since the last read, not a
             // screen position.
             mouse.Poll();
-            MouseState cs = new MouseState();
-            cs = mouse.CurrentMouseState;
-            byte[] buttonArray;
-            buttonArray = cs.GetMouseButtons();
+            MouseState cs = mouse.CurrentMouseState;
+            byte[] buttonArray = cs.GetMouseButtons();
             input.button1 = (buttonArray[0] & 0x80) != 0;
             input.button2 = (buttonArray[1] & 0x80) != 0;
 
