@@ -165,9 +165,8 @@ namespace VertexColorTest
                 int numPixels = desc.Width * desc.Height;
 
                 byte[] values = (byte[])surf.LockRectangle(typeof(byte), LockFlags.None, numPixels * 4);                 
-                SurfaceDescription texDesc = surf.Description;
-                int width = texDesc.Width;
-                int height = texDesc.Height;
+                int width = desc.Width;
+                int height = desc.Height;
                 for (int x = 0; x < width; x++)
                     for (int y = 0; y < height; y++)
                     {
@@ -322,7 +321,6 @@ namespace VertexColorTest
             // already in the frame show through its transparent texels.
             device.RenderState.SourceBlend = Blend.SourceAlpha;
             device.RenderState.DestinationBlend = Blend.InvSourceAlpha;
-            device.RenderState.AlphaBlendEnable = true;
             device.RenderState.AlphaBlendEnable = true;
 
             effect.Technique = "TransformVertexColor";
@@ -563,7 +561,7 @@ namespace VertexColorTest
                         randX = rand.Next(refSize / 2, texWidth - refSize / 2);
                         randY = rand.Next(refSize / 2, texWidth - refSize / 2);
 
-                        float scaler = (float)refSize / (float)texWidth;
+                        float scaler = (float)refSize / texWidth;
                         if (scaler > 1)
                             scaler = 1;
                         int startX = (int)((randX - ((refSize / 2) * scaler)));
